@@ -701,12 +701,12 @@ namespace WINDLDR
             if (temp == 0)
             {
                 GlobalObjects.IsOperandValuesInDec = true;
-                mainStatusbar.Items[noOfStatusBtn].Text = XMLResourceManager.Default.GetMLString("DECIMAL_0", "Decimal");
+                MainStatusBar.Items[noOfStatusBtn].Text = XMLResourceManager.Default.GetMLString("DECIMAL_0", "Decimal");
             }
             else
             {
                 GlobalObjects.IsOperandValuesInDec = false;
-                mainStatusbar.Items[noOfStatusBtn].Text = XMLResourceManager.Default.GetMLString("HEXADECIMAL_0", "Hexadecimal");
+                MainStatusBar.Items[noOfStatusBtn].Text = XMLResourceManager.Default.GetMLString("HEXADECIMAL_0", "Hexadecimal");
             }
 
             // Any nonzero ModbusHex value turns Modbus hex display on.

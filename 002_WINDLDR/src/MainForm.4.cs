@@ -15,7 +15,6 @@ using FBDInstructionEditor.InstructionLibrary.InstructionPageManagement;
 using FBDPropertySheetManager;
 using FBDScreenManager;
 using FBDXMLSerialization;
-using MessageHandler;
 using WindLDR.CommonExceptions;
 using WindLDR.CommonInterfaces;
 using WindLDR.CommonInterfaces.FiledBusDeviceManagement;
@@ -68,7 +67,6 @@ namespace WINDLDR
     using CommonClasses;
     using CommonClasses.DataClasses.ErrorLogHandler;
 
-    [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Reentrant, InstanceContextMode = InstanceContextMode.Single)]
     public partial class MainForm : Office2007RibbonForm, IWindLDRServerToNV, IWindLDRServerToWindLDR, IWindLDRServerToSimulator
     {
         #region Method
