@@ -1,4 +1,5 @@
-// Namespaces that the main window's files import but that hold no type of the program's.
+// Namespaces that the main window's files import but that hold no type the program can see
+// (an empty namespace of another assembly is not visible, so DotNetBar's SuperGrid is declared here).
 namespace CommonClasses.DataClasses.Miscellaneous { }
 namespace CommonClasses.Serialization { }
 namespace CommonInterfaces.CommonInterfaces.Common.Command { }
@@ -69,3 +70,4 @@ namespace WindLDR.WLRNV4CommonLibraries.Toolbox { }
 namespace WindLDR.WebPageEditor { }
 namespace WindOINV4.Factories.BasicOperations { }
 namespace WindLDR.WLRNV4CommonDialog.Constants.CommonConstants.ScreenTip { }
+namespace DevComponents.DotNetBar.SuperGrid { }

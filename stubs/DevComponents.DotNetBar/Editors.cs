@@ -48,7 +48,3 @@ namespace DevComponents.Editors
         }
     }
 }
-
-namespace DevComponents.DotNetBar.SuperGrid
-{
-}
