@@ -1,0 +1,64 @@
+namespace WINDLDR
+{
+    /// <summary>
+    /// The controller of the models that are not edited from a panel editor, and the base of the
+    /// FT2A Touch and FT1J ones.
+    /// </summary>
+    public class LDRMainController : MainController
+    {
+        public void DeleteTemporaryFolders()
+        {
+            DeleteTemporaryFolder();
+        }
+    }
+
+    public class LDRFT2ATouchMainController : LDRMainController
+    {
+        /// <summary>
+        /// Opens and compiles the panel editor's project.cod; false when it has compile errors.
+        /// </summary>
+        public bool DownloadWindlDRProjectForFTxJ(string projectCodPath)
+        {
+            return Download(projectCodPath);
+        }
+
+        public bool SaveProject(string fileName)
+        {
+            return Save(fileName);
+        }
+    }
+
+    public class LDRFT1JMainController : LDRFT2ATouchMainController
+    {
+        public bool OpenNV4File()
+        {
+            return OpenPanelEditorFile();
+        }
+    }
+
+    public class LDRHGxGMainController : MainController
+    {
+        /// <summary>
+        /// Opens and compiles the panel editor's project.cod; false when it has compile errors.
+        /// </summary>
+        public bool DownloadWindlDRProjectForHGxG_V(string projectCodPath)
+        {
+            return Download(projectCodPath);
+        }
+
+        public bool SaveProjectForNV4(string fileName)
+        {
+            return Save(fileName);
+        }
+
+        public bool OpenNV4File()
+        {
+            return OpenPanelEditorFile();
+        }
+
+        public void DeleteTemporaryFolders()
+        {
+            DeleteTemporaryFolder();
+        }
+    }
+}
