@@ -80,7 +80,7 @@ namespace HostStandIn
     public static class Program
     {
         /// <summary>
-        /// HostStandIn.exe (nv4 &lt;model&gt; &lt;language&gt; [&lt;project&gt;] | sub | nv2 | simulator) [operation ...]
+        /// HostStandIn.exe (nv4 &lt;model&gt; &lt;language&gt; [&lt;project&gt;] | sub [&lt;project&gt;] | nv2 | simulator) [operation ...]
         /// </summary>
         public static int Main(string[] args)
         {
@@ -106,6 +106,10 @@ namespace HostStandIn
                     break;
                 case "sub":
                     start = new[] { "/SUB", "/HOST:" + hostAddress, "/WLR:" + address };
+                    if (operations.Count > 0 && File.Exists(operations.Peek()))
+                    {
+                        start = start.Concat(new[] { operations.Dequeue() }).ToArray();
+                    }
                     break;
                 case "nv2":
                     start = new[] { "/NV2HWND:" + handle, "/HOST:" + hostAddress, "/WLR:" + address };

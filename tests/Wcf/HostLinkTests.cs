@@ -177,10 +177,16 @@ namespace WindLDR.Tests.Wcf
         [InlineData("nv4 HG5G-V EN_US IsChanged Exit force", "host: CompleteInitializeWindLDR 0|IsChanged -> 6|Exit -> 0|host: WINDLDR.exe ended, exit code 0")]
         [InlineData("nv4 HG5G-V XX", "host: CompleteInitializeWindLDR 3|host: WINDLDR.exe ended")]
         [InlineData("nv4 FC6A-C16 EN_US Exit force", "host: CompleteInitializeWindLDR 5|Exit -> 0")]
-        [InlineData("sub GetPLCType Complete ExitWindLDR", "host: RegisterWindLDR net.tcp://|host: CompleteInitializeWindLDR Successful|GetPLCType -> FC6A_C16|host: CloseProgress|Complete -> done|host: WINDLDR.exe ended")]
+        [InlineData("sub {project} GetPLCType GetProgramInfo Complete ExitWindLDR", "host: RegisterWindLDR net.tcp://|host: CompleteInitializeWindLDR Successful|GetPLCType -> FT1J_Touch|GetProgramInfo -> [{Type=MainProgram Number=-1 Name=}, {Type=Subroutine Number=1 Name=Init}]|host: CloseProgress|Complete -> done|host: WINDLDR.exe ended")]
         public void StandInStartsTheProgramAsItsHostDoes(string arguments, string lines)
         {
             MainWindowFixture.Prepare();
+            // The server's project, which the /SUB start opens for the server's calls.
+            string project = Path.Combine(Path.GetTempPath(), "server.pjw");
+            Ladder ladder = Ladder.Create(EnumPLCTypes.FT1J_Touch);
+            ladder.Subroutines.Add(new Subroutine { Number = 1, Name = "Init", Parent = ladder });
+            ladder.Save(project);
+            arguments = arguments.Replace("{project}", project);
             var startInfo = new ProcessStartInfo("mono", Path.Combine(MainWindowFixture.AppFolder, "HostStandIn.exe") + " " + arguments)
             {
                 UseShellExecute = false,

@@ -8,7 +8,7 @@ namespace CommunicationManager.TCE
 {
     /// <summary>
     /// The program's link with the server that started it: /SUB /HOST:&lt;the server's address&gt;
-    /// /WLR:&lt;the address to serve IWindLDRServerToWindLDR at&gt;.
+    /// /WLR:&lt;the address to serve IWindLDRServerToWindLDR at&gt; [&lt;project&gt;].
     /// </summary>
     public class WindLDRCommunicator
     {
@@ -34,8 +34,17 @@ namespace CommunicationManager.TCE
             return Register(server, Environment.GetCommandLineArgs());
         }
 
+        /// <summary>
+        /// Opens the project that the start named (MainForm.OpenFilePath), which the server's
+        /// calls read, and sends the start's result: Error_Other when the project does not open.
+        /// </summary>
         public void CompleteInitializeWindLDR()
         {
+            if (Result == ResultCode.Successful && !string.IsNullOrEmpty(WINDLDR.MainForm.OpenFilePath)
+                && !WINDLDR.MainController.Instance.OpenProjectFile(WINDLDR.MainForm.OpenFilePath, false))
+            {
+                Result = ResultCode.Error_Other;
+            }
             HostLink.Try(() => Server.CompleteInitializeWindLDR(Result));
         }
 
