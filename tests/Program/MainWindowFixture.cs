@@ -69,8 +69,6 @@ namespace WindLDR.Tests.Program
 
         /// <summary>
         /// The user's temp folder as installed, with these INI changes ("Section/Key", value, ...).
-        /// The windows serve no simulator: reopening its listener at each start ends the process
-        /// under Mono when the closed one's pending accept completes.
         /// </summary>
         public static void Prepare(params string[] settings)
         {
@@ -83,7 +81,6 @@ namespace WindLDR.Tests.Program
                 Directory.Delete(Path.Combine(temp, "ApplicationInfo"), true);
             }
             var ini = new INIFile(UserIni);
-            ini.WriteValue("WCF", "SimulatorServer", string.Empty);
             for (int i = 0; i < settings.Length; i += 2)
             {
                 ini.WriteValue(settings[i].Split('/')[0], settings[i].Split('/')[1], settings[i + 1]);
@@ -91,10 +88,12 @@ namespace WindLDR.Tests.Program
         }
 
         /// <summary>
-        /// Starts a new main window (hiding the last) with these arguments; returns the dialogs' texts.
+        /// Starts a new main window (hiding the last) with these arguments, standalone or, with
+        /// /NV4SIMUHWND:, as the simulator's start (AssociatedFB); returns the dialogs' texts.
         /// </summary>
         public List<string> Start(params string[] arguments)
         {
+            var invoker = arguments.Any(argument => argument.StartsWith("/NV4SIMUHWND:")) ? TALVINIAApplications.AssociatedFB : TALVINIAApplications.None;
             foreach (string file in Directory.GetFiles(Path.Combine(AppFolder, "ApplicationInfo")).Select(Path.GetFileName))
             {
                 INICollection.Instance.RemoveINIFile(Path.Combine(AppFolder, "ApplicationInfo", file));
@@ -107,12 +106,12 @@ namespace WindLDR.Tests.Program
                 Form?.Hide();
                 typeof(MainForm).GetField("commandLineArguments", Private).SetValue(null, arguments.Prepend(Application.ExecutablePath).ToArray());
                 typeof(MainForm).GetMethod("GetFilePathFromArguments", Private).Invoke(null, null);
-                GlobalFunctions.ApplicationInvoker = TALVINIAApplications.None;
+                GlobalFunctions.ApplicationInvoker = invoker;
                 Common.Defines.StaticVariables.TCE_REFERENCE_CONFIG_PATH = LadderSerialiser.GetTemporaryFolderPath();
                 LadderSerialiser.CopyConfigToSymbolFactoryFolder();
                 Form = new MainForm();
                 typeof(MainForm).GetField("mainForm", Private).SetValue(null, Form);
-                Form.Invoker = TALVINIAApplications.None;
+                Form.Invoker = invoker;
                 Form.Show();
             });
             return Dialogs;

@@ -49,7 +49,9 @@ namespace CommunicationManager.TCE
         /// </summary>
         public static ServiceHost Open(ServiceHost previous, object form, Type contract, string address)
         {
-            previous?.Abort();
+            // Not Abort: Mono's Abort stops the socket while the listener still counts as open, and
+            // its pending accept then restarts on the stopped socket and ends the process.
+            previous?.Close();
             var host = new ServiceHost(form);
             foreach (OperationDescription operation in host.AddServiceEndpoint(contract, Binding(address), address).Contract.Operations)
             {
