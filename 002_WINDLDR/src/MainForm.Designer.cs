@@ -46,8 +46,9 @@ namespace WINDLDR
             ribbonMain.Items.AddRange(new BaseItem[]
             {
                 ribtabFile = Tab("ribtabFile", "File", new RibbonPanel(),
-                    Group("RibProject", "Project", btnNew = new ButtonItem("btnNew", "New"), btnSaveAs = new ButtonItem("btnSaveAs", "Save As"),
-                        btnClose = new ButtonItem("btnClose", "Close"), btnPrintSettings = new ButtonItem("btnPrintSettings", "Print Settings"),
+                    Group("RibProject", "Project", btnNew = Button("btnNew", "New", (sender, e) => MainController.Instance.ExcuteFileMenuCommand(2000)),
+                        btnSaveAs = Button("btnSaveAs", "Save As", btnSaveAs_Click),
+                        btnClose = Button("btnClose", "Close", (sender, e) => MainController.Instance.CloseCurrentProject(-1, CloseReason.UserClosing)), btnPrintSettings = new ButtonItem("btnPrintSettings", "Print Settings"),
                         btnUndo = new ButtonItem("btnUndo", "Undo"), btnRedo = new ButtonItem("btnRedo", "Redo")),
                     recentFilesBar = Group("RibRecentFiles", "Recent Files"),
                     Group("RibHelp", "Help", btnUSBDriverInstall = Button("btnUSBDriverInstall", "USB Driver", btnUSBDriverInstall_Click),

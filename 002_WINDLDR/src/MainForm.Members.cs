@@ -338,6 +338,20 @@ namespace WINDLDR
         }
 
         /// <summary>
+        /// Saves the open project under a name the user chooses.
+        /// </summary>
+        private void btnSaveAs_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new SaveFileDialog { Filter = "*.pjw|*.pjw" })
+            {
+                if (MainController.Instance.GetMainProgram() != null && dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    MainController.Instance.SaveProject(dialog.FileName);
+                }
+            }
+        }
+
+        /// <summary>
         /// The status bar's texts in the UI language, keyed by the item's name.
         /// </summary>
         private void ChangeUILanguage()

@@ -6,10 +6,6 @@ namespace WINDLDR
     /// </summary>
     public class LDRMainController : MainController
     {
-        public void DeleteTemporaryFolders()
-        {
-            DeleteTemporaryFolder();
-        }
     }
 
     public class LDRFT2ATouchMainController : LDRMainController
@@ -21,19 +17,10 @@ namespace WINDLDR
         {
             return Download(projectCodPath);
         }
-
-        public bool SaveProject(string fileName)
-        {
-            return Save(fileName);
-        }
     }
 
     public class LDRFT1JMainController : LDRFT2ATouchMainController
     {
-        public bool OpenNV4File()
-        {
-            return OpenPanelEditorFile();
-        }
     }
 
     public class LDRHGxGMainController : MainController
@@ -48,17 +35,7 @@ namespace WINDLDR
 
         public bool SaveProjectForNV4(string fileName)
         {
-            return Save(fileName);
-        }
-
-        public bool OpenNV4File()
-        {
-            return OpenPanelEditorFile();
-        }
-
-        public void DeleteTemporaryFolders()
-        {
-            DeleteTemporaryFolder();
+            return SaveProject(fileName);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -349,7 +350,10 @@ namespace WINDLDR
             return !MessageHandler.Messages.HasErrors;
         }
 
-        protected bool Save(string fileName)
+        /// <summary>
+        /// Saves the open project under the name; false when it cannot be written.
+        /// </summary>
+        public bool SaveProject(string fileName)
         {
             try
             {
@@ -367,7 +371,7 @@ namespace WINDLDR
         /// Opens the file the panel editor named, or a new project of the current model when it
         /// named none; false when the file cannot be read.
         /// </summary>
-        protected bool OpenPanelEditorFile()
+        public bool OpenNV4File()
         {
             string path = NV4Communicator.Instance.OpenFileName;
             Ladder ladder = string.IsNullOrEmpty(path) ? Ladder.Create(GlobalFunctions.PLCType) : TryLoad(path);
@@ -378,7 +382,10 @@ namespace WINDLDR
             return ladder != null;
         }
 
-        protected void DeleteTemporaryFolder()
+        /// <summary>
+        /// Deletes the open project's temporary folder.
+        /// </summary>
+        public void DeleteTemporaryFolders()
         {
             string folder = GlobalFunctions.ProjectTemporaryFolderPath;
             if (folder != null && Directory.Exists(folder))
@@ -402,7 +409,7 @@ namespace WINDLDR
 
         /// <summary>
         /// Opens the document (under the program's Help folder) or link that the shipped [Help]
-        /// setting names; 1 when the setting or the document is missing.
+        /// setting names; 1 when the setting or the document is missing or nothing opens it.
         /// </summary>
         private static int OpenHelp(string key)
         {
@@ -416,10 +423,19 @@ namespace WINDLDR
                 }
             }
             // Mono's shell execute does not hand documents to xdg-open, so it is run directly there.
-            Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
-                ? new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false }
-                : new ProcessStartInfo(target) { UseShellExecute = true })?.Dispose();
-            return 0;
+            try
+            {
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                    ? new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false }
+                    : new ProcessStartInfo(target) { UseShellExecute = true })?.Dispose();
+                return 0;
+            }
+            catch (Win32Exception e)
+            {
+                // No program opens it (e.g. no xdg-open).
+                ErrorLogHandler.Instance.AddErrorLog(new ErrorLog(e.Message, e.StackTrace, ErrorType.Error));
+                return 1;
+            }
         }
     }
 }
