@@ -143,6 +143,7 @@ namespace WINDLDR
             Load += MainForm_Load;
             Activated += MainForm_Activated;
             Deactivate += MainForm_Deactivate;
+            FormClosing += MainForm_FormClosing;
             ResumeLayout();
         }
 

@@ -197,6 +197,25 @@ namespace WINDLDR
             Activate();
         }
 
+        /// <summary>
+        /// A close by the panel editor's CloseWindLDRWindow (UserClosing) only hides the window as
+        /// the constructor does, so the program goes on serving the panel editor; its
+        /// ExitWindLDRProcess (FormOwnerClosing) and every other close end the program.
+        /// </summary>
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if ((FormClosingReason == CloseReason.UserClosing)
+                && ((GlobalFunctions.ApplicationInvoker == TALVINIAApplications.FPWINPcom)
+                    || (GlobalFunctions.ApplicationInvoker == TALVINIAApplications.Touch)
+                    || (GlobalFunctions.ApplicationInvoker == TALVINIAApplications.FT1J)))
+            {
+                e.Cancel = true;
+                Opacity = 0;
+            }
+            // Read once: a later Application.Exit (the panel editor has ended) must not be cancelled.
+            FormClosingReason = CloseReason.None;
+        }
+
         public void ShowTabPage(LDRDocument document)
         {
             tabStrip1.SelectedTab = tabStrip1.Tabs.First(tab => tab.AttachedControl == document);

@@ -223,13 +223,15 @@ namespace WindLDR.Tests.Wcf
             }
         }
 
-        // Show makes the hidden window visible; Close closes only a visible one.
+        // Show makes the hidden window visible; for a panel editor Close hides only a visible one
+        // and the exit closes it.
         [Fact]
         public void ShowAndCloseTheWindow()
         {
             window.Start();
             try
             {
+                GlobalFunctions.ApplicationInvoker = TALVINIAApplications.Touch;
                 window.Run(() => window.Form.Opacity = 0);
                 Assert.Equal(NV4IFReturnValue.Success, Call(form => form.CloseWindLDRWindow()));
                 Assert.False(Call(form => form.IsDisposed));
@@ -237,6 +239,12 @@ namespace WindLDR.Tests.Wcf
                 Assert.Equal(NV4IFReturnValue.Success, Call(form => form.ShowWindLDRWindow()));
                 Assert.Equal(1, Call(form => form.Opacity));
                 Assert.Equal(NV4IFReturnValue.Success, Call(form => form.CloseWindLDRWindow()));
+                Assert.Equal(0, Call(form => form.Opacity));
+                Assert.False(Call(form => form.IsDisposed));
+
+                Assert.Equal(NV4IFReturnValue.Success, Call(form => form.ShowWindLDRWindow()));
+                Assert.Equal(1, Call(form => form.Opacity));
+                Call(form => form.ExitWindLDRProcess(true));
                 Assert.True(Call(form => form.IsDisposed));
             }
             finally
