@@ -204,10 +204,7 @@ namespace WINDLDR
         /// </summary>
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if ((FormClosingReason == CloseReason.UserClosing)
-                && ((GlobalFunctions.ApplicationInvoker == TALVINIAApplications.FPWINPcom)
-                    || (GlobalFunctions.ApplicationInvoker == TALVINIAApplications.Touch)
-                    || (GlobalFunctions.ApplicationInvoker == TALVINIAApplications.FT1J)))
+            if ((FormClosingReason == CloseReason.UserClosing) && IsHostedByPanelEditor)
             {
                 e.Cancel = true;
                 Opacity = 0;
@@ -353,7 +350,15 @@ namespace WINDLDR
         /// </summary>
         private void InitializeSaveAsButton()
         {
-            btnSaveAs.Visible = invoker != TALVINIAApplications.NV4 && invoker != TALVINIAApplications.NV4_FT2J && invoker != TALVINIAApplications.NV4_FT1J;
+            btnSaveAs.Visible = !IsHostedByPanelEditor;
+        }
+
+        /// <summary>
+        /// One of the panel editors (NV4, NV4_FT2J, NV4_FT1J) started the program.
+        /// </summary>
+        private bool IsHostedByPanelEditor
+        {
+            get { return invoker == TALVINIAApplications.NV4 || invoker == TALVINIAApplications.NV4_FT2J || invoker == TALVINIAApplications.NV4_FT1J; }
         }
 
         /// <summary>

@@ -39,7 +39,6 @@ namespace WindLDR.Globals.ResourceHandler { }
 namespace WindLDR.Globals.Serialization { }
 namespace WindLDR.IComCommunicator { }
 namespace WindLDR.InstructionManager { }
-namespace WindLDR.LadderCompiler { }
 namespace WindLDR.LadderCompiler.Comparer { }
 namespace WindLDR.LadderManager { }
 namespace WindLDR.MBTypeDependentFunctionalities { }

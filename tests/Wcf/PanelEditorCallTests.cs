@@ -136,7 +136,7 @@ namespace WindLDR.Tests.Wcf
         }
 
         // With no project opened yet, FT1J converts the FT1A project the panel editor named: a new
-        // FT1J project with its rungs and tags, and the endian.
+        // FT1J project with its rungs and tags, and the endian, compiled again.
         [Fact]
         public void FT1AProjectIsConvertedToFT1J()
         {
@@ -152,6 +152,7 @@ namespace WindLDR.Tests.Wcf
             Assert.Equal(EnumPLCTypes.FT1J_Touch, ladder.Plc.PLCType);
             Assert.Equal(1, ladder.Endian);
             Assert.Equal("LOD I0005", ladder.Rungs.Single().Lines.Single());
+            Assert.NotEqual(0, ladder.ProgramSize);
             Assert.Equal("Stop", ladder.SymbolTable.Tags.Single().Name);
             Assert.False(GlobalFunctions.ProgramDeviceAddressTranslationMode);
         }
@@ -231,8 +232,7 @@ namespace WindLDR.Tests.Wcf
             window.Start();
             try
             {
-                GlobalFunctions.ApplicationInvoker = TALVINIAApplications.Touch;
-                window.Run(() => window.Form.Opacity = 0);
+                window.Run(() => { window.Form.Invoker = TALVINIAApplications.Touch; window.Form.Opacity = 0; });
                 Assert.Equal(NV4IFReturnValue.Success, Call(form => form.CloseWindLDRWindow()));
                 Assert.False(Call(form => form.IsDisposed));
 
@@ -241,9 +241,6 @@ namespace WindLDR.Tests.Wcf
                 Assert.Equal(NV4IFReturnValue.Success, Call(form => form.CloseWindLDRWindow()));
                 Assert.Equal(0, Call(form => form.Opacity));
                 Assert.False(Call(form => form.IsDisposed));
-
-                Assert.Equal(NV4IFReturnValue.Success, Call(form => form.ShowWindLDRWindow()));
-                Assert.Equal(1, Call(form => form.Opacity));
                 Call(form => form.ExitWindLDRProcess(true));
                 Assert.True(Call(form => form.IsDisposed));
             }

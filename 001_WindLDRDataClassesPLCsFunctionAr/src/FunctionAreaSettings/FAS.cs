@@ -22,12 +22,9 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
         public virtual bool Is128kbEnabled { get; set; }
 
         /// <summary>
-        /// The addresses that the settings reserve; these settings reserve none.
+        /// The addresses that the settings reserve.
         /// </summary>
-        public virtual List<UsedDeviceAddress> GetUsedDeviceAddress(IProgramEditor program)
-        {
-            return new List<UsedDeviceAddress>();
-        }
+        public abstract List<UsedDeviceAddress> GetUsedDeviceAddress(IProgramEditor program);
 
         /// <summary>
         /// The data register whose 16-bit number is at data[start].

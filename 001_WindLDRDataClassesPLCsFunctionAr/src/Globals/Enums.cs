@@ -133,7 +133,5 @@ namespace WindLDR.Globals.Enums
 
     public enum Toolbars
     {
-        Instruction,
-        Property
     }
 }

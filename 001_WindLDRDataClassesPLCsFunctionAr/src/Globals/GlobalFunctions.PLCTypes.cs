@@ -9,11 +9,6 @@ namespace WindLDR.Globals.Functions
     /// </summary>
     public static partial class GlobalFunctions
     {
-        /// <summary>
-        /// The model used when a saved name is unknown.
-        /// </summary>
-        public const string DefaultPLCName = "OpenNet";
-
         private static readonly string[] plcNames =
         {
             "OpenNet", "FC6A-C16", "FC6A-C40 CAN", "FC6A-D32", "FT1A-12 VF", "FT1A-40", "FT1A Touch",

@@ -112,7 +112,7 @@ namespace CommunicationManager.TCE
             {
                 InitWCFServer(server);
             }
-            return HostLink.Try(() =>
+            return serviceHost != null && HostLink.Try(() =>
             {
                 simulator = HostLink.Connect<ISimulatorHost>(HostLink.Setting("Simulator") + handle);
                 simulator.Connect(HostLink.Setting("SimulatorServer"));
@@ -152,7 +152,12 @@ namespace WindLDR.ServilceActivity
 
         public void RefreshOperandCombo(string tagFileName)
         {
-            HostLink.Try(() => HostLink.Connect<IServerHost>(HostLink.Setting("Configurator") + WindCFGHandle).RefreshOperandCombo(tagFileName));
+            HostLink.Try(() =>
+            {
+                IServerHost configurator = HostLink.Connect<IServerHost>(HostLink.Setting("Configurator") + WindCFGHandle);
+                configurator.RefreshOperandCombo(tagFileName);
+                ((ICommunicationObject)configurator).Close();
+            });
         }
     }
 }

@@ -47,7 +47,6 @@ namespace WINDLDR
         private static MainController instance;
         private static Ladder program;
         private static bool modified;
-        private static List<UsedDeviceAddress> reservedAddresses = new List<UsedDeviceAddress>();
         private static System.Timers.Timer exitTimer;
 
         /// <summary>
@@ -231,12 +230,12 @@ namespace WINDLDR
         }
 
         /// <summary>
-        /// Takes the addresses that the open program's function area settings reserve, which the
-        /// compile warns about.
+        /// Compiles the open program again with the addresses that its function area settings
+        /// reserve now, which the compile warns about.
         /// </summary>
         public void ReplaceDeviceAddressList()
         {
-            reservedAddresses = program.Plc.FunctionAreaSettings.GetUsedDeviceAddress(program);
+            Compiler.Compile(program, program.Plc.FunctionAreaSettings.GetUsedDeviceAddress(program));
         }
 
         /// <summary>
@@ -309,9 +308,15 @@ namespace WINDLDR
             int processId;
             try
             {
-                if (int.TryParse(NV4Communicator.Instance.NV4Handler, out processId) && !Process.GetProcessById(processId).HasExited)
+                if (int.TryParse(NV4Communicator.Instance.NV4Handler, out processId))
                 {
-                    return;
+                    using (Process process = Process.GetProcessById(processId))
+                    {
+                        if (!process.HasExited)
+                        {
+                            return;
+                        }
+                    }
                 }
             }
             catch (ArgumentException)
@@ -335,7 +340,6 @@ namespace WINDLDR
                 Path.Combine(LadderSerialiser.TempFolderPath, "Project" + Process.GetCurrentProcess().Id)).FullName;
             Ladder.TagManager?.AddSymbolTable(ladder.SymbolTable);
             ReplaceDeviceAddressList();
-            Compiler.Compile(ladder, reservedAddresses);
             MainWindow?.CloseDocuments();
             MainWindow?.OpenDocument(ladder);
             MainWindow?.EnableDisableControls();
@@ -396,15 +400,9 @@ namespace WINDLDR
 
         private static Ladder TryLoad(string path)
         {
-            try
-            {
-                return Ladder.Load(path);
-            }
-            catch (Exception e)
-            {
-                ErrorLogHandler.Instance.AddErrorLog(new ErrorLog(e.Message, e.StackTrace, ErrorType.Error));
-                return null;
-            }
+            Ladder ladder = null;
+            HostLink.Try(() => ladder = Ladder.Load(path));
+            return ladder;
         }
 
         /// <summary>
