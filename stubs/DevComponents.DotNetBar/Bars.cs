@@ -157,12 +157,8 @@ namespace DevComponents.DotNetBar
             {
                 var bar = (ProgressBar)view.Controls[0];
                 Control label = view.Controls[1];
-                bar.Minimum = Math.Min(progress.Minimum, progress.Maximum);
-                bar.Maximum = progress.Maximum;
                 bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Maximum, progress.Value));
-                bar.ForeColor = progress.ColorTable == eProgressBarItemColor.Error ? Color.Red
-                    : progress.ColorTable == eProgressBarItemColor.Paused ? Color.Goldenrod
-                    : SystemColors.Highlight;
+                bar.ForeColor = progress.ColorTable == eProgressBarItemColor.Error ? Color.Red : SystemColors.Highlight;
                 label.Text = item.Text;
                 toolTip.SetToolTip(bar, item.Tooltip);
                 toolTip.SetToolTip(label, item.Tooltip);

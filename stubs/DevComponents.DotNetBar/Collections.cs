@@ -10,7 +10,7 @@ namespace DevComponents.DotNetBar
     {
         private bool adding;
 
-        /// <summary>Raised after items are added, removed or replaced.</summary>
+        /// <summary>Raised after items are added or cleared.</summary>
         internal event EventHandler Changed;
 
         public BaseItem this[int index] => (BaseItem)List[index];
@@ -51,19 +51,7 @@ namespace DevComponents.DotNetBar
             return -1;
         }
 
-        protected override void OnValidate(object value)
-        {
-            if (!(value is BaseItem))
-            {
-                throw new ArgumentException("Only BaseItem objects can be added.", nameof(value));
-            }
-        }
-
         protected override void OnInsertComplete(int index, object value) => OnChanged();
-
-        protected override void OnRemoveComplete(int index, object value) => OnChanged();
-
-        protected override void OnSetComplete(int index, object oldValue, object newValue) => OnChanged();
 
         protected override void OnClearComplete() => OnChanged();
 
@@ -79,8 +67,6 @@ namespace DevComponents.DotNetBar
     /// <summary>The keyboard shortcuts of a ButtonItem.</summary>
     public class ShortcutsCollection : CollectionBase
     {
-        public eShortcut this[int index] => (eShortcut)List[index];
-
         public int Add(eShortcut shortcut)
         {
             return List.Add(shortcut);

@@ -11,8 +11,7 @@ namespace DevComponents.DotNetBar
     public enum eProgressBarItemColor
     {
         Normal,
-        Error,
-        Paused
+        Error
     }
 
     /// <summary>Keyboard shortcut; the values are System.Windows.Forms.Keys values.</summary>
@@ -81,10 +80,6 @@ namespace DevComponents.DotNetBar
     /// <summary>A button.</summary>
     public class ButtonItem : BaseItem
     {
-        public ButtonItem()
-        {
-        }
-
         public ButtonItem(string name, string text)
         {
             Name = name;
@@ -104,8 +99,6 @@ namespace DevComponents.DotNetBar
     public class ProgressBarItem : BaseItem
     {
         private int value;
-        private int minimum;
-        private int maximum = 100;
         private eProgressBarItemColor colorTable;
 
         public int Value
@@ -114,19 +107,7 @@ namespace DevComponents.DotNetBar
             set => Set(ref this.value, value);
         }
 
-        public int Minimum
-        {
-            get => minimum;
-            set => Set(ref minimum, value);
-        }
-
-        public int Maximum
-        {
-            get => maximum;
-            set => Set(ref maximum, value);
-        }
-
-        /// <summary>Bar colour: Error shows red, Paused yellow.</summary>
+        /// <summary>Bar colour: Error shows red.</summary>
         public eProgressBarItemColor ColorTable
         {
             get => colorTable;
@@ -176,8 +157,6 @@ namespace DevComponents.DotNetBar
     {
         private string text = "";
         private Control attachedControl;
-
-        public string Name { get; set; } = "";
 
         public string Text
         {

@@ -20,8 +20,6 @@ namespace DevComponents.DotNetBar
             Tabs = new TabsCollection(this);
         }
 
-        public event EventHandler SelectedTabChanged;
-
         public TabsCollection Tabs { get; }
 
         public TabItem SelectedTab
@@ -33,7 +31,6 @@ namespace DevComponents.DotNetBar
                 {
                     selectedTab = value;
                     OnTabsChanged();
-                    SelectedTabChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
@@ -104,21 +101,6 @@ namespace DevComponents.DotNetBar
         {
             base.InsertItem(index, item);
             item.Changed += OnTabChanged;
-            owner.OnTabsChanged();
-        }
-
-        protected override void SetItem(int index, TabItem item)
-        {
-            this[index].Changed -= OnTabChanged;
-            base.SetItem(index, item);
-            item.Changed += OnTabChanged;
-            owner.OnTabsChanged();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Changed -= OnTabChanged;
-            base.RemoveItem(index);
             owner.OnTabsChanged();
         }
 

@@ -1,23 +1,18 @@
-// Stand-in for the script subsystem (the script service and its editor dialog): it keeps the
-// editor's settings; no script editing is offered.
-using System;
-using System.Drawing;
+// Stand-in for the script subsystem (the script service and its editor dialog): it holds the
+// editor's size; no script editing is offered.
 using System.Windows.Forms;
 
 namespace WindLDR.ScriptManager
 {
     public class ScriptService
     {
-        private bool showFunctionList;
-
         public static ScriptService Instance { get; } = new ScriptService();
 
         /// <summary>
-        /// Sets whether the script editor shows its function list.
+        /// Whether the script editor shows its function list; no editor is offered here.
         /// </summary>
         public void PrepareScriptManager(bool showFunctionList)
         {
-            this.showFunctionList = showFunctionList;
         }
     }
 }
@@ -25,28 +20,12 @@ namespace WindLDR.ScriptManager
 namespace WindLDR.ScriptManager.Dialogs
 {
     /// <summary>
-    /// The script editor window; it opens at the size it was last closed at (0: its default size).
+    /// The script editor window's size (0: its default size); no editor is offered here.
     /// </summary>
     public class ScriptEditorDialog : Form
     {
         public static int scriptEditorformWidth;
 
         public static int scriptEditorformHeight;
-
-        protected override void OnLoad(EventArgs e)
-        {
-            if (scriptEditorformWidth > 0 && scriptEditorformHeight > 0)
-            {
-                Size = new Size(scriptEditorformWidth, scriptEditorformHeight);
-            }
-            base.OnLoad(e);
-        }
-
-        protected override void OnFormClosed(FormClosedEventArgs e)
-        {
-            scriptEditorformWidth = Width;
-            scriptEditorformHeight = Height;
-            base.OnFormClosed(e);
-        }
     }
 }

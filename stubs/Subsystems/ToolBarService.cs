@@ -1,13 +1,11 @@
 // Stand-in for the toolbar service (the instruction toolbars, screen tips and quick access toolbar
-// of the ribbon): it keeps the PLC list, the PLC whose instruction toolbar is registered and the
-// default quick access items, and gives the ribbon's buttons their screen tips.
+// of the ribbon): it keeps the PLC whose instruction toolbar is registered and gives the ribbon's
+// buttons their screen tips; it has no instruction toolbars or quick access items of its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using DevComponents.DotNetBar;
-using WindLDR.Globals.Enums;
-using WindLDR.Globals.Functions;
 
 namespace WINDLDR
 {
@@ -20,9 +18,7 @@ namespace WINDLDR
 
         private readonly Form mainForm;
         private List<ButtonItem> buttons = new List<ButtonItem>();
-        private List<string> plcNames = new List<string>();
         private string instructionToolBarPLC;
-        private List<string> defaultQATItems;
 
         public ToolBarService(Form mainForm)
         {
@@ -57,15 +53,10 @@ namespace WINDLDR
 
         public void SetDefaultQATStateToWindLDROptions(List<string> defaultQATItems)
         {
-            this.defaultQATItems = defaultQATItems;
         }
 
-        /// <summary>
-        /// The display names of the PLC models.
-        /// </summary>
         public void LoadPLCList()
         {
-            plcNames = Enum.GetValues(typeof(EnumPLCTypes)).Cast<EnumPLCTypes>().Select(GlobalFunctions.GetPLCName).ToList();
         }
 
         /// <summary>

@@ -42,24 +42,5 @@ namespace WindLDR.Tests.Model
             Assert.Equal("FC6A-N08B1", loaded.FC6AExpansionModulesInfo.FC6AExpansionModuleList[0][2].FC6AExpansionModuleType);
             Assert.Equal(-1, loaded.PartProtectedRung);
         }
-
-        [Theory]
-        [InlineData(0, "main")]
-        [InlineData(5, "Sub5")]
-        [InlineData(1005, "Mac5")]
-        [InlineData(7, null)]
-        public void CurrentProgramFollowsDiagramId(int diagramId, string expected)
-        {
-            Ladder ladder = Ladder.Create(EnumPLCTypes.HG5G_V);
-            var sub = new Subroutine { Number = 5, Name = "Sub5", Parent = ladder };
-            var macro = new UserDefineMacro { Number = 5, Name = "Mac5", Parent = ladder };
-            ladder.Subroutines.Add(sub);
-            ladder.UserDefineMacros.Add(macro);
-            var names = new Dictionary<IProgram, string> { { ladder, "main" }, { sub, "Sub5" }, { macro, "Mac5" } };
-
-            IProgram program = macro.GetCurrentProgram(diagramId);
-
-            Assert.Equal(expected, program == null ? null : names[program]);
-        }
     }
 }

@@ -3,7 +3,6 @@ using WindLDR.DataClasses;
 using WindLDR.DataClasses.PLCs.FunctionAreaSettings;
 using WindLDR.Globals.Enums;
 using WindLDR.LadderCompiler;
-using WindLDR.MessageHandler;
 using WINDLDR;
 using Xunit;
 using Status = WINDLDR.MainForm.PROGRAM_SIZE_STATUS;
