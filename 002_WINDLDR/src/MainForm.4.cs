@@ -513,27 +513,34 @@ namespace WINDLDR
         #region My Methods
 
         /// <summary>
-        /// Called by the thread-pool timer every 100 ms. It does work only after MainForm_Activated
-        /// sets execGetTagInfoTimer, and it clears the flag at the end so one activation sends one
-        /// request. If the request throws, the flag stays set and the next tick tries again.
+        /// Called by the thread-pool timer 100 ms after its last call ended, so two calls never
+        /// overlap. It does work only after MainForm_Activated sets execGetTagInfoTimer, and it
+        /// clears the flag at the end so one activation sends one request. If the request throws, the flag stays set and the next tick tries again.
         /// </summary>
         void GetTagInfo(object o)
         {
-            if (this.execGetTagInfoTimer == false)
+            try
             {
-                return;
+                if (this.execGetTagInfoTimer == false)
+                {
+                    return;
+                }
+
+                // Removing before adding keeps exactly one subscription however many times this runs.
+                tagManager.ChangeCurrentCell -= new EventHandler<TagEventArgs>(TagManage_ChangeCurrentcell);
+                tagManager.ChangeCurrentCell += new EventHandler<TagEventArgs>(TagManage_ChangeCurrentcell);
+
+                int row = -1;
+                int col = -1;
+                TCEManager.Instance.TCEMain.GetCurrentCell(out row, out col);
+                TCEManager.Instance.TCEMain.CancelEditTCEGridView();
+                NV4Communicator.Instance.GetTagInfo(this, this.tagManager, row, col);
+                this.execGetTagInfoTimer = false;
             }
-
-            // Removing before adding keeps exactly one subscription however many times this runs.
-            tagManager.ChangeCurrentCell -= new EventHandler<TagEventArgs>(TagManage_ChangeCurrentcell);
-            tagManager.ChangeCurrentCell += new EventHandler<TagEventArgs>(TagManage_ChangeCurrentcell);
-
-            int row = -1;
-            int col = -1;
-            TCEManager.Instance.TCEMain.GetCurrentCell(out row, out col);
-            TCEManager.Instance.TCEMain.CancelEditTCEGridView();
-            NV4Communicator.Instance.GetTagInfo(this, this.tagManager, row, col);
-            this.execGetTagInfoTimer = false;
+            finally
+            {
+                this.timerGetTagInfo.Change(100, System.Threading.Timeout.Infinite);
+            }
         }
 
         #endregion
@@ -542,9 +549,9 @@ namespace WINDLDR
         {
             if (this.timerGetTagInfo == null)
             {
-                // Created on the first activation only. After a 100 ms delay it ticks every 100 ms
-                // but stays idle until the flag below is set.
-                this.timerGetTagInfo = new System.Threading.Timer(GetTagInfo, null, 100, 100);
+                // Created on the first activation only. After a 100 ms delay it ticks, each tick
+                // 100 ms after the last one ended, but stays idle until the flag below is set.
+                this.timerGetTagInfo = new System.Threading.Timer(GetTagInfo, null, 100, System.Threading.Timeout.Infinite);
             }
 
             // The request is armed only while the form is visible (Opacity non-zero), the PLC type

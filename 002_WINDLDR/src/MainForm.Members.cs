@@ -59,7 +59,7 @@ namespace WINDLDR
         private IComCommunicator NV2IComCommunicator;
         private bool skipOnlineEditCautionForFC4A;
         private bool skipGeneralOnlineEditCaution;
-        private bool execGetTagInfoTimer;
+        private volatile bool execGetTagInfoTimer;
         private bool showMainFormFlg;
         private System.Threading.Timer timerGetTagInfo;
         private System.Timers.Timer associationTimer;

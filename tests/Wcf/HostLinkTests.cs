@@ -31,8 +31,9 @@ namespace WindLDR.Tests.Wcf
         }
 
         /// <summary>
-        /// The panel editor's side: records the completions and tag-info requests; a request moves
-        /// the tag grid's cell, as the panel editor's update of the tags does.
+        /// The panel editor's side: records the completions and tag-info requests; a request takes
+        /// longer than the timer's 100 ms and moves the tag grid's cell, as the panel editor's update
+        /// of the tags does.
         /// </summary>
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
         public class PanelEditor : INVHost
@@ -45,7 +46,8 @@ namespace WindLDR.Tests.Wcf
 
             public void RequestTagInfo()
             {
-                Requests++;
+                Interlocked.Increment(ref Requests);
+                Thread.Sleep(300);
                 TCEManager.Instance.TCEMain.SetCurrentCell(0, 0);
             }
         }
@@ -89,8 +91,8 @@ namespace WindLDR.Tests.Wcf
         }
 
         // The start arguments are read, the completion reaches the panel editor, its calls run on
-        // the form; activating the visible form asks it for tag info once and selects the grid's
-        // cell again afterwards.
+        // the form; activating the visible form asks it for tag info once, though the request
+        // outlasts the timer's ticks, and selects the grid's cell again afterwards.
         [Fact]
         public void PanelEditorLinkCarriesCallsAndTheTagInfoRequest()
         {
