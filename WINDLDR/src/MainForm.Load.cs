@@ -140,7 +140,6 @@ namespace WINDLDR
                 string layoutFileFactory = string.Empty;
                 string layoutFile = string.Empty;
                 string tempWindLDRFile = string.Empty;
-                string temporarylayoutfileNamenIni = string.Empty;
 
                 // A FactoryReset value of "1" replaces the user's INI file and Layout.xml with the
                 // copies in the install folder.
@@ -154,7 +153,7 @@ namespace WINDLDR
                     layoutFileFactory = ConfigurationManager.ApplicationPath
                         + Path.DirectorySeparatorChar + 
                         Path.GetFileName(ConfigurationManager.ApplicationPath + "\\Layout.xml");
-                    temporarylayoutfileNamenIni = LadderSerialiser.TempFolderPath + "\\" + "WINDLDR.ini";
+                    tempWindLDRFile = LadderSerialiser.TempFolderPath + "\\" + "WINDLDR.ini";
                     
                     // Both factory files must be present. If either is missing, nothing is deleted
                     // and only the reinstall error is shown.
@@ -163,13 +162,13 @@ namespace WINDLDR
                         // File.Copy without the overwrite flag throws when the target exists, so
                         // both targets are deleted first; File.Delete does nothing for a missing
                         // file, which keeps a first-time reset from failing here.
-                        File.Delete(temporarylayoutfileNamenIni);
+                        File.Delete(tempWindLDRFile);
                         File.Delete(layoutFile);
                         //Copy the Ini and layout.xml to temp folder
-                        File.Copy(windLDRIniFileFactory, temporarylayoutfileNamenIni);
+                        File.Copy(windLDRIniFileFactory, tempWindLDRFile);
                         File.Copy(layoutFileFactory, layoutFile);
 
-                        iniCollection.RemoveINIFile(temporarylayoutfileNamenIni);
+                        iniCollection.RemoveINIFile(tempWindLDRFile);
                         windLDRIniFile = iniCollection.GetINIFile(LadderSerialiser.GetINIFilePath(false));
                         //Update  INI File path     
                         GlobalFunctions.WindLDRIni = windLDRIniFile;
@@ -693,12 +692,12 @@ namespace WINDLDR
             skipGeneralOnlineEditCaution = windLDRIniFile.ReadValue("OnlineEditCaution", "Enabled", false);
             ribtabHome.Checked = true;
 
-            int temp = windLDRIniFile.ReadValue("Display", "Decimal", 0);
+            int monitorNotation = windLDRIniFile.ReadValue("Display", "Decimal", 0);
             // IndexOf returns -1 if no item named "btnStbrMonitorNotation" exists, so the status
             // bar must contain that item before it is indexed below.
             int noOfStatusBtn = MainStatusBar.Items.IndexOf("btnStbrMonitorNotation");
             // A Decimal value of 0 selects decimal notation. Any other value selects hexadecimal.
-            if (temp == 0)
+            if (monitorNotation == 0)
             {
                 GlobalObjects.IsOperandValuesInDec = true;
                 MainStatusBar.Items[noOfStatusBtn].Text = XMLResourceManager.Default.GetMLString("DECIMAL_0", "Decimal");

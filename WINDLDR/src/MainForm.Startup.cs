@@ -79,8 +79,8 @@ namespace WINDLDR
                 // return, or no simulation running afterwards, leaves the status as an error.
                 if (MainController.Instance.ExcuteFileMenuCommand(5011) == 0 && GlobalFunctions.IsSimulationRunning)
                 {
-                    bool flag = await WaitForAssocationSimulationStartup();
-                    if (flag && CommunicationManager.TCE.SimulatorCommunicator.Instance.InitCommunicator(handle.ToString(), this))
+                    bool isStarted = await WaitForAssocationSimulationStartup();
+                    if (isStarted && CommunicationManager.TCE.SimulatorCommunicator.Instance.InitCommunicator(handle.ToString(), this))
                     {
                         // Switching to the Online tab happens only on success, after the
                         // communicator is open.

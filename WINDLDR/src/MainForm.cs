@@ -467,9 +467,9 @@ namespace WINDLDR
             };
             try
             {
-                var plc = (MainController.Instance.GetMainProgram() as ILadder);
-                var fasHGxG = (plc.GetPlc().GetFunctionAreaSettings() as FAS_HGxG);
-                var exsetting = plc.FC6AExpansionModulesInfo;
+                var mainProgram = (MainController.Instance.GetMainProgram() as ILadder);
+                var fasHGxG = (mainProgram.GetPlc().GetFunctionAreaSettings() as FAS_HGxG);
+                var exsetting = mainProgram.FC6AExpansionModulesInfo;
 
                 for (int i = 0, count = fasHGxG.MaxExpansionModule; i < count; i++)
                 {

@@ -89,10 +89,10 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
 
             // Communication numbers passed to the getters are one-based. The flag
             // isBeforeRs485Settings carries over between iterations, so the loop order matters.
-            for (int isCount = 0; isCount < noOfModule; isCount++)
+            for (int moduleIndex = 0; moduleIndex < noOfModule; moduleIndex++)
             {
-                byte commConfiguration = GetCommParametersOption(isCount + 1);
-                byte commPort = GetCommModePort(isCount + 1);
+                byte commConfiguration = GetCommParametersOption(moduleIndex + 1);
+                byte commPort = GetCommModePort(moduleIndex + 1);
 
                 switch (commPort)
                 {
@@ -102,16 +102,16 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                     case GlobalConstants.PLC_PORT_MODE_RS485:
                     case GlobalConstants.PLC_PORT_MODE_BUILT_IN_PORT1:
                         // Check if RS485 port is being used
-                        if ((GetCommFormat(isCount + 1) & GlobalConstants.PLC_RS485_FORMAT_ENABLED) == GlobalConstants.PLC_RS485_FORMAT_ENABLED)
+                        if ((GetCommFormat(moduleIndex + 1) & GlobalConstants.PLC_RS485_FORMAT_ENABLED) == GlobalConstants.PLC_RS485_FORMAT_ENABLED)
                         {
                             // The caption depends on the port mode: data link slave for built-in
                             // RS485, maintenance protocol for built-in port 1, and Modbus RTU
                             // slave otherwise.
-                            if (GetCommModePort(isCount + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_RS485)
+                            if (GetCommModePort(moduleIndex + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_RS485)
                             {
                                 comm = xmlResourceManager.GetMLString("IDS_DATALINK_SLAVE_SETTINGS");
                             }
-                            else if (GetCommModePort(isCount + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_PORT1)
+                            else if (GetCommModePort(moduleIndex + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_PORT1)
                             {
                                 comm = xmlResourceManager.GetMLString("IDS_MAINTENANCE_PROTOCOL");
                             }
@@ -128,7 +128,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                                 // on the port type. Numbers 1, 2 and 3 map to D8100, D8102 and
                                 // D8103, and numbers 4 to 9 map to D8040 to D8045; for example,
                                 // number 5 gives D8041. Numbers above 9 reserve nothing.
-                                int noOfRs485 = isCount + 1;
+                                int noOfRs485 = moduleIndex + 1;
 
                                 if (noOfRs485 == 1)
                                 {
@@ -152,12 +152,12 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                         // A built-in RS485 port also reserves its port status register, when one
                         // is designated, plus six transmit words and six receive words from the
                         // first slave station entry.
-                        if (GetCommModePort(isCount + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_RS485)
+                        if (GetCommModePort(moduleIndex + 1) == GlobalConstants.PLC_PORT_MODE_BUILT_IN_RS485)
                         {
                             // Check if Port Status Designation is being used.
-                            if (GetPortStatusDR(isCount + 1) != string.Empty)
+                            if (GetPortStatusDR(moduleIndex + 1) != string.Empty)
                             {
-                                returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATALINK_SLAVE_SETTINGS"), GetPortStatusDR(isCount + 1), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));
+                                returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATALINK_SLAVE_SETTINGS"), GetPortStatusDR(moduleIndex + 1), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));
                             }
                             // Check if Communication Data Settings are being used.
                             for (int i = 0; i < 6; i++)
@@ -175,7 +175,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                         // The Modbus RTU slave block is eight consecutive registers from the
                         // enable-setting device number. The first two are for slave station
                         // communication and the next six are for slave unit numbers.
-                        if (GetCommModePort(isCount + 1) == GlobalConstants.PLC_PORT_MODE_RS485)
+                        if (GetCommModePort(moduleIndex + 1) == GlobalConstants.PLC_PORT_MODE_RS485)
                         {
                             comm = xmlResourceManager.GetMLString("IDS_MODBUS_RTU_SLAVE");
 
@@ -185,7 +185,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                             if ((GlobalConstants.MB_ENABLE == (commConfiguration & GlobalConstants.MB_ENABLE)) && !isBeforeRs485Settings)
                             {
                                 // Slave Station Communication
-                                uint addressParameter = GetEnableSettingDeviseNumber(isCount + 1);
+                                uint addressParameter = GetEnableSettingDeviseNumber(moduleIndex + 1);
                                 // The device number is zero-padded to four digits, so 50 becomes
                                 // "D0050" and matches the format the other entries use.
                                 string uiValueAddress = "D" + addressParameter.ToString("0000");
@@ -208,7 +208,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                     case GlobalConstants.PLC_PORT_MODE_RS232C:
                     case GlobalConstants.PLC_PORT_MODE_BUILT_IN_PORT2:
                         // Communication Format
-                        if (GetCommModePort(isCount + 1) == GlobalConstants.PLC_PORT_MODE_RS232C)
+                        if (GetCommModePort(moduleIndex + 1) == GlobalConstants.PLC_PORT_MODE_RS232C)
                         {
                             comm = xmlResourceManager.GetMLString("IDS_USER_PROTOCOL");
                         }
@@ -220,7 +220,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                         if (GlobalConstants.MB_ENABLE == (commConfiguration & GlobalConstants.MB_ENABLE))
                         {
                             // Slave Station Communication
-                            uint enableSettingDeviseNumber = GetEnableSettingDeviseNumber(isCount + 1);
+                            uint enableSettingDeviseNumber = GetEnableSettingDeviseNumber(moduleIndex + 1);
                             string uiValueAddress = "D" + enableSettingDeviseNumber.ToString("0000");
                             returnAddressList.Add(new UsedDeviceAddress(comm, uiValueAddress, EnumDataTypes.BYTE_ADDRESS, GlobalConstants.DataAccess));
                             returnAddressList.Add(new UsedDeviceAddress(comm, GlobalFunctions.IncrementOperand(uiValueAddress, 1), EnumDataTypes.BYTE_ADDRESS, GlobalConstants.DataAccess));
@@ -251,7 +251,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                         // its index, even when that slot's send and receive counts are both zero.
                         for (int i = 0; i < dataTransmitCount; i++)
                         {
-                            returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATA_LINK_MASTER_SETTINGS"), GlobalFunctions.IncrementOperand(GetPortStatusDR(isCount + 1), (uint)i), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));
+                            returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATA_LINK_MASTER_SETTINGS"), GlobalFunctions.IncrementOperand(GetPortStatusDR(moduleIndex + 1), (uint)i), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));
 
                             // The low nibble of each setting is the send word count and the high
                             // nibble is the receive word count. For example, 0x32 gives 2 send

@@ -730,8 +730,8 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
             }
             // Only the low 13 bits hold the wait time, range 0..8191. Higher bits carry flags such
             // as the 0x8000 single DR request bit.
-            ushort num = (ushort)(this._communicationOptionsPort[portNumber - 1] & 0x1FFF); // 보내기 대기시간(0~8191), 13bit사용
-            return num.ToString();
+            ushort waitTime = (ushort)(this._communicationOptionsPort[portNumber - 1] & 0x1FFF); // 보내기 대기시간(0~8191), 13bit사용
+            return waitTime.ToString();
         }
 
         public override bool GetPortSingleDrRequest(int portNumber)
