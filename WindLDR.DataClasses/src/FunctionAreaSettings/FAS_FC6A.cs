@@ -256,13 +256,13 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                             // The low nibble of each setting is the send word count and the high
                             // nibble is the receive word count. For example, 0x32 gives 2 send
                             // words and 3 receive words.
-                            int sendDataCount = DatalinkCommunicationSettings[i] & 0x0f;
+                            int sendDataCount = DatalinkCommunicationSettings[i] & maxModuleNumOfOneNode;
                             for (int j = 0; j < sendDataCount; j++)
                             {
                                 returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATA_LINK_MASTER_SETTINGS"), GlobalFunctions.IncrementOperand(SlaveStationDevice[i].TransmitData, (uint)j), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));
                             }
 
-                            int receiveDataCount = DatalinkCommunicationSettings[i] >> 4 & 0x0f;
+                            int receiveDataCount = DatalinkCommunicationSettings[i] >> 4 & maxModuleNumOfOneNode;
                             for (int j = 0; j < receiveDataCount; j++)
                             {
                                 returnAddressList.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("IDS_DATA_LINK_MASTER_SETTINGS"), GlobalFunctions.IncrementOperand(SlaveStationDevice[i].ReceiveData, (uint)j), EnumDataTypes.DOUBLE_WORD, GlobalConstants.DataAccess));

@@ -85,7 +85,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
                         // FC6A Series Communication - Built-in RS485 Port3 of the CPU Module p.16 참조.
                         // Add'l Error Code 항목(에러 코드 값 물어보는 장치)
 
-                        if ((GetCommFormat(i + 1) & 0x80) == 0x80) // 포트 설정 상세 설정 
+                        if ((GetCommFormat(i + 1) & GlobalConstants.PLC_RS485_FORMAT_ENABLED) == GlobalConstants.PLC_RS485_FORMAT_ENABLED) // 포트 설정 상세 설정 
                         {
                             if (GetCommModePort(i + 1) == PortSetting.PORT_SETTING_DATALINK_SLAVE)
                             {
@@ -465,7 +465,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
             #endregion
 
             #region NetWork Mail 설정 할당량 체크(DR checkbox)
-            if ((NetworkOption & 0x01) == 0x01)
+            if ((NetworkOption & GlobalConstants.PLC_NETWORK_ENABLED) == GlobalConstants.PLC_NETWORK_ENABLED)
             {
                 usedDevices.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("ETHERNET_PORT_1_0"), "D8303", (EnumDataTypes)(-1), "-"));
             }
@@ -504,7 +504,7 @@ namespace WindLDR.DataClasses.PLCs.FunctionAreaSettings
             #endregion
 
             #region NetWork Mail 설정 할당량 체크(DR checkbox)
-            if ((this.Network2Option & 0x01) == 0x01)
+            if ((this.Network2Option & GlobalConstants.PLC_NETWORK_ENABLED) == GlobalConstants.PLC_NETWORK_ENABLED)
             {
                 usedDevices.Add(new UsedDeviceAddress(xmlResourceManager.GetMLString("ETHERNET_PORT_2_0"), "D8630", (EnumDataTypes)(-1), "-"));
             }
