@@ -50,7 +50,7 @@ namespace WINDLDR
         {
             string format = XMLResourceManager.Default.GetMLString("DOCUMENT_RUNG_0", "Rung {0}: {1}");
             view.Items.Clear();
-            view.Items.AddRange(rungs.Select((rung, index) => (object)string.Format(format, index + 1, string.Join("; ", rung.Lines))).ToArray());
+            view.Items.AddRange(rungs.Select((rung, index) => string.Format(format, index + 1, string.Join("; ", rung.Lines))).ToArray());
         }
     }
 

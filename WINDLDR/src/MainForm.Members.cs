@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using CommunicationManager.TCE;
 using DevComponents.DotNetBar;
 using WindLDR.CommonInterfaces;
-using WindLDR.CommonInterfaces.RungManagement;
 using WindLDR.CommonInterfaces.TagManager;
 using WindLDR.DataClasses;
 using WindLDR.Forms;
@@ -158,10 +157,10 @@ namespace WINDLDR
         /// <summary>
         /// Shows a program's main diagram in a new document tab and selects it.
         /// </summary>
-        internal void OpenDocument(ILadder program)
+        internal void OpenDocument(Ladder program)
         {
             var document = new LDRDocument { Dock = DockStyle.Fill, DiagramID = 0 };
-            document.ShowRungs(((Ladder)program).Rungs);
+            document.ShowRungs(program.Rungs);
             documentArea.Controls.Add(document);
             document.BringToFront();
             var tab = new TabItem
@@ -553,7 +552,7 @@ namespace WINDLDR
         /// </summary>
         private void AddRecentlyUsedInstructionToToolBox(List<string> instructions)
         {
-            RibInstruction.Items.AddRange(instructions.Select(name => (BaseItem)new ButtonItem("Recent" + name, name)).ToArray());
+            RibInstruction.Items.AddRange(instructions.Select(name => new ButtonItem("Recent" + name, name)).ToArray());
         }
 
         private void LoadPIDMonitorSettingsPreferencesToINI()

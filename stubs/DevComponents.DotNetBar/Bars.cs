@@ -143,7 +143,7 @@ namespace DevComponents.DotNetBar
             }
             Control view = item is LabelItem
                 ? new Label { AutoSize = true, Margin = new Padding(3, 6, 3, 3) }
-                : (Control)new Button { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Margin = new Padding(2) };
+                : new Button { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Margin = new Padding(2) };
             view.Click += (sender, e) => item.RaiseClick();
             return view;
         }

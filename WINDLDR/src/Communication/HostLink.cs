@@ -40,7 +40,7 @@ namespace CommunicationManager.TCE
             // Links stay open while the editors are idle.
             return address.StartsWith("net.pipe:")
                 ? new NetNamedPipeBinding(NetNamedPipeSecurityMode.None) { ReceiveTimeout = TimeSpan.MaxValue }
-                : (Binding)new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.MaxValue };
+                : new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.MaxValue };
         }
 
         /// <summary>
