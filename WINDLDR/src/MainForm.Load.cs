@@ -340,7 +340,7 @@ namespace WINDLDR
             MainController.Instance.UpdateCommunicationSettings();
             // If communication settings were changed it will update communication settings.
             GlobalFunctions.RefreshCommunicationSettings 
-                = GlobalFunctions.RefreshCommunicationSettings + new GlobalFunctions.UpdateCommunicationSettings(MainController.Instance.UpdateCommunicationSettings);
+                += new GlobalFunctions.UpdateCommunicationSettings(MainController.Instance.UpdateCommunicationSettings);
             WindLDR.CommonInterfaces.Serialization.ISerializer ladderSerializer = new LadderSerialiser();
             ladderSerializer.ReadRungParamters();
 
@@ -671,7 +671,7 @@ namespace WINDLDR
             }
 
             this.Activate();
-            screenEntityManager.DelegateEnableUndoMenuItem = screenEntityManager.DelegateEnableUndoMenuItem + new WindLDR.CommonInterfaces.DialogManager.delUpdateScreen(EnableDisableUndoRedoToolstripButtons);
+            screenEntityManager.DelegateEnableUndoMenuItem += new WindLDR.CommonInterfaces.DialogManager.delUpdateScreen(EnableDisableUndoRedoToolstripButtons);
             toolBarService.InitializeToolbarButtons();
 
             UpdateLadderPreferencesOnMainForm();
